@@ -77,6 +77,7 @@ namespace PribeTix
         {
             // 現在設定されている並び替え用クラスのインスタンスを取得
             ListViewItemComparer cmp = (ListViewItemComparer)listviewSSID.ListViewItemSorter;
+            cmp.Column = e.Column;
 
             // 他のColumnHeaderの並び順をクリアする
             foreach (ColumnHeader head in listviewSSID.Columns)

@@ -727,9 +727,10 @@ namespace PribeTix
 			Logging.PutString("Send data" + System.Environment.NewLine + head);
 
 			byte[] sendByte = System.Text.Encoding.UTF8.GetBytes(head);
-			// The search goes to the SSDP multicast group, while the HOST header carries the
-			// caller's Target.
-			IPEndPoint target = new IPEndPoint(IPAddress.Parse(UPnP_UNICAST_IP), UPnP_UNICAST_PORT);
+			// The search goes to the SSDP multicast group, or to the address the setting
+			// UPNP_SSDP_ADDRESS names, while the HOST header carries the caller's Target.
+			string ssdpAddress = Environment.GetEnvironmentVariable("UPNP_SSDP_ADDRESS");
+			IPEndPoint target = new IPEndPoint(IPAddress.Parse(ssdpAddress ?? UPnP_UNICAST_IP), UPnP_UNICAST_PORT);
 			EndPoint device = new IPEndPoint(IPAddress.Any, 0);
 
 			try {
