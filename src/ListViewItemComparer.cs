@@ -9,26 +9,15 @@ namespace PribeTix
     /// </summary>
     public class ListViewItemComparer : IComparer
     {
-        private int m_Column = 0;
-        private SortOrder m_Order = SortOrder.Ascending;
-
         /// <summary>
         /// 並び替える列番号
         /// </summary>
-        public int Column
-        {
-            get { return m_Column; }
-            set { m_Column = value; }
-        }
+        public int Column { get; set; }
 
         /// <summary>
         /// 並び順
         /// </summary>
-        public SortOrder Order
-        {
-            get { return m_Order; }
-            set { m_Order = value; }
-        }
+        public SortOrder Order { get; set; } = SortOrder.Ascending;
 
         /// <summary>
         /// ２行の比較（数値の列は数値として比較する）
@@ -48,7 +37,7 @@ namespace PribeTix
             else
                 nRet = string.Compare(strX, strY);
 
-            return (m_Order == SortOrder.Descending) ? -nRet : nRet;
+            return (Order == SortOrder.Descending) ? -nRet : nRet;
         }
 
         /// <summary>
@@ -56,8 +45,8 @@ namespace PribeTix
         /// </summary>
         private string _ColumnText(ListViewItem item)
         {
-            if (m_Column < item.SubItems.Count)
-                return item.SubItems[m_Column].Text;
+            if (Column < item.SubItems.Count)
+                return item.SubItems[Column].Text;
             return "";
         }
     }
