@@ -66,10 +66,11 @@ namespace PribeTix.Tests
         }
 
         [Fact]
-        public void Load_lists_the_adapters_but_loopback()
+        public void Load_lists_the_adapters_but_loopback_and_tunnels()
         {
             var expected = NetworkInterface.GetAllNetworkInterfaces()
-                .Where(ni => ni.NetworkInterfaceType != NetworkInterfaceType.Loopback).Select(ni => ni.Description);
+                .Where(ni => ni.NetworkInterfaceType != NetworkInterfaceType.Loopback && ni.NetworkInterfaceType != NetworkInterfaceType.Tunnel)
+                .Select(ni => ni.Description);
             var listed = Ui.Find<ComboBox>(m_Form, "cmbAdapter").Items.Cast<string>().ToArray();
             Assert.Equal(expected, listed);
             Assert.DoesNotContain("lo", listed);
