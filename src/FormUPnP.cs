@@ -717,7 +717,7 @@ namespace PribeTix
                 foreach (GatewayIPAddressInformation gwip in ipInf4.GatewayAddresses)
                 {
                     //接続状態である？
-                    if (Object.ReferenceEquals(gwip.Address,nullip) == false)
+                    if (gwip.Address.Equals(nullip) == false)
                     {
                         // The adapter is listed by Description, and the selection handler finds it
                         // again by that same text. Two adapters with an identical Description will

@@ -627,7 +627,7 @@ namespace PribeTix
 				m_DeviceNewLine = "\r\n";
 			}
 
-			string[] sep = new string[] { System.Environment.NewLine };
+			string[] sep = new string[] { "\r\n", "\n" };
 			string[] strArray = Response.Split(sep, StringSplitOptions.RemoveEmptyEntries);
 			string location = "";
 			m_RouterLocationURL = location;
@@ -854,6 +854,7 @@ namespace PribeTix
 			Logging.PutString("_SendSoapCommand : Command=" + _command);
 
 			Responce = "";
+			Socket sock = null;
 			try {
 				string soapBodyStr = CreateSoapBody(_command);
 				byte[] soapBody = System.Text.Encoding.UTF8.GetBytes(soapBodyStr);
@@ -876,7 +877,7 @@ namespace PribeTix
 				Logging.PutString("Send data" + System.Environment.NewLine + soapHeadStr + soapBodyStr);
 
 				// Send
-				Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 				// SOAP requests go to the host and port of the base URL, not to the address that
 				// answered discovery.
 				EndPoint device = m_RouterBaseEndPoint;
@@ -928,6 +929,9 @@ namespace PribeTix
 				Logging.PutString("_SendSoapCommand : End Success");
 			}
 			catch (Exception e) {
+				if (sock != null) {
+					sock.Close();
+				}
 				Logging.PutString("_SendSoapCommand : Exceptiuon [" + e.Message + "]");
 				Logging.PutString(e.StackTrace);
 				m_LastResultMsg = e.Message;
@@ -1161,9 +1165,9 @@ namespace PribeTix
 					if (RouterEndPoint.Address.Equals(gateway.Address)) {
 						foreach (UnicastIPAddressInformation info in prop.UnicastAddresses)
 						{
-							// Returns the first unicast address of that interface that is not the
-							// zero address, of whatever address family.
-							if (rc.Equals(info.Address) == false) {
+							// Returns the first IPv4 unicast address of that interface that is not
+							// the zero address.
+							if (info.Address.AddressFamily == AddressFamily.InterNetwork && rc.Equals(info.Address) == false) {
 								return info.Address;
 							}
 						}
