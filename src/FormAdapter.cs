@@ -248,14 +248,14 @@ namespace PribeTix
                 // Type codes not listed here show only the number.
                 switch (LocalAdapterInfo.dwType)
                 {
-                    case 6: strTemp += " <Ethernet>"; break;
-                    case 9: strTemp += " <Token Ring>"; break;
-                    case 23: strTemp += " <PPP Network>"; break;
-                    case 24: strTemp += " <Software Loop-back>"; break;
-                    case 37: strTemp += " <ATM Network>"; break;
-                    case 71: strTemp += " <802.11 Wireless Network>"; break;
-                    case 131: strTemp += " <Tonnel>"; break;
-                    case 144: strTemp += " <1394(Firewire) Netowrk>"; break;
+                    case IpHelper.IF_TYPE_ETHERNET_CSMACD: strTemp += " <Ethernet>"; break;
+                    case IpHelper.IF_TYPE_ISO88025_TOKENRING: strTemp += " <Token Ring>"; break;
+                    case IpHelper.IF_TYPE_PPP: strTemp += " <PPP Network>"; break;
+                    case IpHelper.IF_TYPE_SOFTWARE_LOOPBACK: strTemp += " <Software Loop-back>"; break;
+                    case IpHelper.IF_TYPE_ATM: strTemp += " <ATM Network>"; break;
+                    case IpHelper.IF_TYPE_IEEE80211: strTemp += " <802.11 Wireless Network>"; break;
+                    case IpHelper.IF_TYPE_TUNNEL: strTemp += " <Tonnel>"; break;
+                    case IpHelper.IF_TYPE_IEEE1394: strTemp += " <1394(Firewire) Netowrk>"; break;
                 }
                 lvItem.SubItems.Add(strTemp);
                 lvItem = listviewAdapter.Items.Add("最大転送ｻｲｽﾞ");
@@ -287,12 +287,12 @@ namespace PribeTix
                 // Status values not listed here show only the number.
                 switch (LocalAdapterInfo.dwOperStatus)
                 {
-                    case 0: strTemp += " <Disabled>"; break;
-                    case 1: strTemp += " <WAN adapter not connected>"; break;
-                    case 2: strTemp += " <Network cable disconnected>"; break;
-                    case 3: strTemp += " <Connecting>"; break;
-                    case 4: strTemp += " <Connected>"; break;
-                    case 5: strTemp += " <Default status>"; break;
+                    case IpHelper.IF_OPER_STATUS_NON_OPERATIONAL: strTemp += " <Disabled>"; break;
+                    case IpHelper.IF_OPER_STATUS_UNREACHABLE: strTemp += " <WAN adapter not connected>"; break;
+                    case IpHelper.IF_OPER_STATUS_DISCONNECTED: strTemp += " <Network cable disconnected>"; break;
+                    case IpHelper.IF_OPER_STATUS_CONNECTING: strTemp += " <Connecting>"; break;
+                    case IpHelper.IF_OPER_STATUS_CONNECTED: strTemp += " <Connected>"; break;
+                    case IpHelper.IF_OPER_STATUS_OPERATIONAL: strTemp += " <Default status>"; break;
                 }
                 lvItem.SubItems.Add(strTemp);
                 lvItem = listviewAdapter.Items.Add("LastChange");
