@@ -1081,7 +1081,7 @@ namespace PribeTix
             UPnP.UPnP_PortMapping[] ports;
             // The list is filled only when the call returns 0. On any other result it stays
             // cleared, and the status labels carry the outcome.
-            if (m_UPnP.GetGenericPortMappingEntrys(out ports) == 0)
+            if (m_UPnP.GetGenericPortMappingEntrys(out ports) == UPnP.UPNP_SUCCESS)
             {
                 for (int i=0;i<ports.Length;i++)
                 {

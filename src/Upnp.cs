@@ -61,7 +61,7 @@ namespace PribeTix
 		private int m_ExternalPort = 0;
 		private int m_PortMappingIndex = 0;
 		private bool m_EnableUPnP = false;
-		private int m_LastResult = 0;
+		private int m_LastResult = UPNP_SUCCESS;
 
 		/// <summary>
 		/// m_RouterEndPoint is the sender of the discovery reply and is used to pick the local
@@ -225,7 +225,7 @@ namespace PribeTix
 			Logging.PutString("Setup : Start");
 
 			// 戻り値
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 
@@ -245,7 +245,7 @@ namespace PribeTix
 		{
 			Logging.PutString("GetRouterInformation : Start");
 
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 
@@ -268,7 +268,7 @@ namespace PribeTix
 		{
 			Logging.PutString("GetExternalIPAddress : Start");
 
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 
@@ -279,7 +279,7 @@ namespace PribeTix
 			}
 
 			int res = _SendSoapCommand("GetExternalIPAddress", out Response);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("GetExternalIPAddress : Error [" + res.ToString() + "]");
 				Response = "";
 				return res;
@@ -287,7 +287,7 @@ namespace PribeTix
 
 			string sorp = "";
 			res = _CheckResponse(Response, out sorp);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("GetExternalIPAddress : Error [" + res.ToString() + "]");
 				Response = "";
 				return res;
@@ -316,7 +316,7 @@ namespace PribeTix
 		{
 			Logging.PutString("GetGenericPortMappingEntrys : Start");
 
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 			Mapping = null;
@@ -336,11 +336,11 @@ namespace PribeTix
 				// send.
 				m_PortMappingIndex = index;
 				int res = _SendSoapCommand("GetGenericPortMappingEntry", out response);
-				if (res != 0) {
+				if (res != UPNP_SUCCESS) {
 					break;
 				}
 				res = _CheckResponse(response, out sorp);
-				if (res != 0) {
+				if (res != UPNP_SUCCESS) {
 					break;
 				}
 				resAry.Add(sorp);
@@ -419,7 +419,7 @@ namespace PribeTix
 		{
 			Logging.PutString("GetGenericPortMappingEntry : Index=" + _newPortMappingIndex.ToString());
 
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 
@@ -432,7 +432,7 @@ namespace PribeTix
 			m_PortMappingIndex = _newPortMappingIndex;
 
 			int res = _SendSoapCommand("GetGenericPortMappingEntry", out Response);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("GetGenericPortMappingEntry : Error [" + res.ToString() + "]");
 				Response = "";
 				return res;
@@ -440,7 +440,7 @@ namespace PribeTix
 
 			string sorp = "";
 			res = _CheckResponse(Response, out sorp);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("GetGenericPortMappingEntry : Error [" + res.ToString() + "]");
 				Response = "";
 				return res;
@@ -510,7 +510,7 @@ namespace PribeTix
 			Logging.PutString("AddPortMapping : Desc=" + _portMappingDescription + " Protocol=" + _protocol + " Ex-Port=" + _externalPort.ToString()
 			  + " In-Clinet=" + _internalClient + " In-Port=" + _internalPort.ToString());
 
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 
@@ -535,7 +535,7 @@ namespace PribeTix
 
 			string Response = "";
 			int res = _SendSoapCommand("AddPortMapping", out Response);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("AddPortMapping : Error [" + res.ToString() + "]");
 				Response = "";
 				return res;
@@ -543,7 +543,7 @@ namespace PribeTix
 
 			string sorp = "";
 			res = _CheckResponse(Response, out sorp);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("AddPortMapping : Error [" + res.ToString() + "]");
 				return res;
 			}
@@ -561,7 +561,7 @@ namespace PribeTix
 		{
 			Logging.PutString("DeletePortMapping : Protocol=" + _protocol + " Ex-Port=" + _externalPort.ToString());
 
-			m_LastResult = 0;
+			m_LastResult = UPNP_SUCCESS;
 			m_LastResultMsg = MSG_SUCCESS;
 			m_LastResultUPnP = "";
 
@@ -575,14 +575,14 @@ namespace PribeTix
 			m_ExternalPort = _externalPort;
 			m_Protocol = _protocol;
 			int res = _SendSoapCommand("DeletePortMapping", out Response);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("DeletePortMapping : Error [" + res.ToString() + "]");
 				return res;
 			}
 
 			string sorp = "";
 			res = _CheckResponse(Response, out sorp);
-			if (res != 0) {
+			if (res != UPNP_SUCCESS) {
 				Logging.PutString("DeletePortMapping : Error [" + res.ToString() + "]");
 				return res;
 			}
@@ -616,8 +616,8 @@ namespace PribeTix
 			// Discovery is tried with CRLF line ends first, then with bare LF. The variant that
 			// draws a reply sets m_DeviceNewLine for every later SOAP request. Each try waits up
 			// to 2 s, so a network without a responder spends about 4 s here.
-			if (_FindRouter(Target, "\r\n", 2, out m_RouterEndPoint, out Response) != 0) {
-				if (_FindRouter(Target, "\n", 2, out m_RouterEndPoint, out Response) != 0) {
+			if (_FindRouter(Target, "\r\n", 2, out m_RouterEndPoint, out Response) != UPNP_SUCCESS) {
+				if (_FindRouter(Target, "\n", 2, out m_RouterEndPoint, out Response) != UPNP_SUCCESS) {
 					Logging.PutString("_ConfigureUPnP : End [Not found UPnP Device]");
 					return false;
 				}
@@ -688,7 +688,7 @@ namespace PribeTix
 					// _SendSoapCommand returns 0 whenever any bytes come back. So the first method
 					// and indent pair that draws any reply, even an HTTP error, is kept for all
 					// later commands. At most six requests are tried, each bounded by ReciveTime.
-					if (_SendSoapCommand("GetExternalIPAddress", out Response) == 0) {
+					if (_SendSoapCommand("GetExternalIPAddress", out Response) == UPNP_SUCCESS) {
 						// The local address is looked up only once a working combination is found.
 						// AddPortMapping uses it when the caller gives no internal client.
 						m_RouterClientIP = _GetMyIP(m_RouterEndPoint);
