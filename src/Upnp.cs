@@ -12,8 +12,8 @@ namespace PribeTix
 {
 	public class UPnP
 	{
-		public const string UPnP_UNICAST_IP = "239.255.255.250";
-		public const int UPnP_UNICAST_PORT = 1900;
+		public const string UPnP_MULTICAST_IP = "239.255.255.250";
+		public const int UPnP_MULTICAST_PORT = 1900;
 
 		//////////////////////////////////////////////////////////////////////
 		//
@@ -730,7 +730,7 @@ namespace PribeTix
 			// The search goes to the SSDP multicast group, or to the address the setting
 			// UPNP_SSDP_ADDRESS names, while the HOST header carries the caller's Target.
 			string ssdpAddress = Environment.GetEnvironmentVariable("UPNP_SSDP_ADDRESS");
-			IPEndPoint target = new IPEndPoint(IPAddress.Parse(ssdpAddress ?? UPnP_UNICAST_IP), UPnP_UNICAST_PORT);
+			IPEndPoint target = new IPEndPoint(IPAddress.Parse(ssdpAddress ?? UPnP_MULTICAST_IP), UPnP_MULTICAST_PORT);
 			EndPoint device = new IPEndPoint(IPAddress.Any, 0);
 
 			try {
