@@ -965,7 +965,7 @@ namespace PribeTix
             _CommandStart("UPnP ﾙｰﾀｰﾁｪｯｸ");
 
             //ルータースキャン
-            m_UPnP.Setup(listGatewayIP.SelectedItem.ToString(),1900);
+            m_UPnP.Setup(listGatewayIP.SelectedItem.ToString(),UPnP.UPnP_MULTICAST_PORT);
             //ルーター情報表示可否
             if (m_UPnP.Enabled == true)
             {
