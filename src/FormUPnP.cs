@@ -1175,7 +1175,6 @@ namespace PribeTix
             _CommandStart("UPnP NAT設定");
 
             //処理
-            IPAddress addr = IPAddress.Parse(listGatewayIP.SelectedItem.ToString());
             // The internal client is whatever lblMyIP shows, taken from the adapter selected
             // earlier.
             m_UPnP.AddPortMapping(txtNAT.Text,
@@ -1225,9 +1224,6 @@ namespace PribeTix
 
             //リクエスト状態更新          
             _CommandStart("UPnP NAT設定削除");
-
-            //設定値取得
-            IPAddress addr = IPAddress.Parse(listGatewayIP.SelectedItem.ToString());
 
             //リモートホストを除いた値を切出す
             string[] port = listNAT.SelectedItem.ToString().Split(' ');

@@ -409,7 +409,7 @@ namespace PribeTix
                                 Logging.PutString("MIB_IPADDRROW [" + j + "] IpAddrRows.dwIndex :" + IpAddrRows[j].dwIndex);
                                 if (IpAddrRows[j].dwIndex == IfTable[i].dwIndex)
                                 {
-                                    IPAddress Address = new IPAddress((long)IpAddrRows[j].dwAddr);
+                                    IPAddress Address = new IPAddress(IpAddrRows[j].dwAddr);
                                     // A zero address means the adapter has no IPv4 address
                                     // assigned. In that case sStatus stays as the caller passed it
                                     // and nRet stays 1, yet the search still ends at this row.

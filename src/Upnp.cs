@@ -629,8 +629,6 @@ namespace PribeTix
 
 			string[] sep = new string[] { "\r\n", "\n" };
 			string[] strArray = Response.Split(sep, StringSplitOptions.RemoveEmptyEntries);
-			string location = "";
-			m_RouterLocationURL = location;
 			foreach (string head in strArray)
 			{
 				// Header names are matched case-insensitively by prefix, and only the first match
