@@ -442,11 +442,11 @@ namespace PribeTix
             return nRet;
         }
         /// <summary>
-        /// Copies the row whose description equals Decs into IfTable and returns 0. Unlike
+        /// Copies the row whose description equals Decs into IfRow and returns 0. Unlike
         /// GetAdapterStatus, it does not filter by type or operational status. It returns 1 with
-        /// IfTable unchanged when nothing matches, and 2, 3 or 4 when the table cannot be read.
+        /// IfRow unchanged when nothing matches, and 2, 3 or 4 when the table cannot be read.
         /// </summary>
-        public static int GetAdapterInfo(string Decs, ref MIB_IFROW IfTable)
+        public static int GetAdapterInfo(string Decs, ref MIB_IFROW IfRow)
         {
             int RetCode;
             MIB_IFROW cRow;
@@ -487,7 +487,7 @@ namespace PribeTix
                 tblDesc = enc.GetString(cRow.bDescr, 0, cRow.dwDescrLen - 1);
                 if (tblDesc == Decs)
                 {
-                    IfTable = cRow;
+                    IfRow = cRow;
                     nRet = 0;
                     break;
                 }
